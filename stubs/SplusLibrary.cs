@@ -26,12 +26,24 @@ public static class Functions
     /// </summary>
     public static string Remove( string delimiter, CrestronString source )
     {
-        int end = Find( delimiter, source );
+        string text = source.Value;
+        string removed = TakeThrough( delimiter, ref text );
+        source.UpdateValue( text );
+        return removed;
+    }
+
+    /// <summary>
+    /// The rule of Remove and Gather: takes the text up to and including the delimiter out of text
+    /// and returns it; "" when the delimiter is absent.
+    /// </summary>
+    internal static string TakeThrough( string delimiter, ref string text )
+    {
+        int end = Find( delimiter, text );
         if ( end == 0 )
             return "";
-        string removed = source.Value.Substring( 0, end - 1 + delimiter.Length );
-        source.UpdateValue( source.Value.Substring( removed.Length ) );
-        return removed;
+        string taken = text.Substring( 0, end - 1 + delimiter.Length );
+        text = text.Substring( taken.Length );
+        return taken;
     }
 
     /// <summary>

@@ -2,9 +2,11 @@
 // and the few that a host (example/ and the tests) calls to drive its inputs and be told of its outputs.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
+using Crestron.Logos.SplusLibrary;
 
 namespace Crestron.Logos.SplusObjects
 {
@@ -36,10 +38,8 @@ public class SplusStructureBase
     /// </summary>
     public void PopulateCustomAttributeList( bool includeFields )
     {
-        foreach ( FieldInfo field in GetType().GetFields() )
-            if ( field.GetCustomAttribute<SplusStructAttribute>() != null )
-                Fields.Add( field );
-        Fields.Sort( ( a, b ) => a.GetCustomAttribute<SplusStructAttribute>().Order - b.GetCustomAttribute<SplusStructAttribute>().Order );
+        Fields.AddRange( GetType().GetFields().Where( field => field.IsDefined( typeof( SplusStructAttribute ) ) )
+            .OrderBy( field => field.GetCustomAttribute<SplusStructAttribute>().Order ) );
     }
 }
 
@@ -157,15 +157,13 @@ public class BufferInput
     {
         lock ( this )
         {
-            int at;
-            while ( ( at = text.IndexOf( delimiter, StringComparison.Ordinal ) ) < 0 )
+            string taken;
+            while ( ( taken = Functions.TakeThrough( delimiter, ref text ) ) == "" )
             {
                 readerWaiting = true;
                 Monitor.PulseAll( this );
                 Monitor.Wait( this );
             }
-            string taken = text.Substring( 0, at + delimiter.Length );
-            text = text.Substring( taken.Length );
             return taken;
         }
     }
